@@ -59,7 +59,9 @@ public class EditCredentialForm : Form
             Padding = new Padding(12, 0, 12, 0),
         };
 
-        var okButton = new Button { Text = "OK", DialogResult = DialogResult.OK, Width = 90 };
+        // The OK button carries no DialogResult: Mono closes a modal form as soon as one is set, even
+        // if the click handler resets it, so OkButton_Click sets it once the fields are valid.
+        var okButton = new Button { Text = "OK", Width = 90 };
         var cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Width = 90 };
 
         okButton.Click += OkButton_Click;
@@ -107,9 +109,6 @@ public class EditCredentialForm : Form
         if (string.IsNullOrWhiteSpace(_nameBox.Text) || string.IsNullOrWhiteSpace(_usernameBox.Text))
         {
             MessageBox.Show(this, "Name and username are required.", "InfraServ Manager", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-            // Resetting DialogResult keeps the dialog open after the OK button's own DialogResult
-            // would close it.
-            DialogResult = DialogResult.None;
             return;
         }
 
@@ -121,5 +120,6 @@ public class EditCredentialForm : Form
         // secret.
         entry.EncryptedSecret = CredentialProtector.Protect(_passwordBox.Text);
         Result = entry;
+        DialogResult = DialogResult.OK;
     }
 }
