@@ -14,6 +14,8 @@ public class CredentialTests
     private static CredentialEntry Credential(string name, string password) =>
         new() { Name = name, Username = name.ToLowerInvariant(), Domain = "LAB", EncryptedSecret = CredentialProtector.Protect(password) };
 
+    private static ListBox List(Form manager) => Ui.All(manager).OfType<ListBox>().Single();
+
     private static List<TextBox> Boxes(Form form) => Ui.All(form).OfType<TextBox>().ToList();
 
     [Fact]
@@ -39,7 +41,7 @@ public class CredentialTests
         Assert.Equal(("Backup", "svc-backup", "LAB"), (added.Name, added.Username, added.Domain));
         Assert.NotEqual(Encoding.UTF8.GetBytes(" p w "), added.EncryptedSecret);
         Assert.Equal(" p w ", CredentialProtector.Unprotect(added.EncryptedSecret!));
-        Assert.Equal(new[] { "Admin", "Backup" }, Ui.All(manager).OfType<ListBox>().Single().Items.Cast<object>().Select(i => i.ToString()));
+        Assert.Equal(new[] { "Admin", "Backup" }, List(manager).Items.Cast<object>().Select(i => i.ToString()));
         Assert.True(manager.Changed);
     }
 
@@ -51,7 +53,7 @@ public class CredentialTests
         inventory.Credentials.Add(entry);
         using var manager = new CredentialManagerForm(inventory);
         manager.Show();
-        var list = Ui.All(manager).OfType<ListBox>().Single();
+        var list = List(manager);
         list.SelectedIndex = 0;
 
         string? shownPassword = null;
@@ -116,7 +118,7 @@ public class CredentialTests
         inventory.Root.Folders.Add(sub);
         using var manager = new CredentialManagerForm(inventory);
         manager.Show();
-        Ui.All(manager).OfType<ListBox>().Single().SelectedItem = removed;
+        List(manager).SelectedItem = removed;
 
         var shown = new List<string>();
         Ui.AnswerMessage(DialogResult.Yes, shown);
@@ -146,7 +148,7 @@ public class CredentialTests
         Ui.Click(manager, "Edit...");
         Ui.Click(manager, "Remove");
 
-        Ui.All(manager).OfType<ListBox>().Single().SelectedIndex = 0;
+        List(manager).SelectedIndex = 0;
         var shown = new List<string>();
         Ui.AnswerMessage(DialogResult.No, shown);
         Ui.Click(manager, "Remove");

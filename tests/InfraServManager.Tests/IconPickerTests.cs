@@ -31,7 +31,9 @@ public class IconPickerTests : IDisposable
     }
 
     // The default is red; the built-in placeholders are blank.
-    private bool ShowsDefault() => ((Bitmap)Ui.All(_picker).OfType<PictureBox>().Single().Image).GetPixel(16, 16).ToArgb() == Color.Red.ToArgb();
+    private Bitmap Preview() => (Bitmap)Ui.All(_picker).OfType<PictureBox>().Single().Image;
+
+    private bool ShowsDefault() => Preview().GetPixel(16, 16).ToArgb() == Color.Red.ToArgb();
 
     private void Choose(Action<IconChooserForm> act)
     {
@@ -100,7 +102,7 @@ public class IconPickerTests : IDisposable
         blue.Save(ms, ImageFormat.Png);
 
         _picker.SetIconState(ms.ToArray(), "server");
-        Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)Ui.All(_picker).OfType<PictureBox>().Single().Image).GetPixel(4, 4).ToArgb());
+        Assert.Equal(Color.Blue.ToArgb(), Preview().GetPixel(4, 4).ToArgb());
 
         _picker.SetIconState(null, "no-such-icon");
         Assert.True(ShowsDefault());
