@@ -74,6 +74,7 @@ public class IconChooserForm : Form
         tile.Text = label;
         tile.Margin = new Padding(4);
         tile.Click += onClick;
+        tile.Disposed += (s, e) => tile.Image?.Dispose();
         return tile;
     }
 
@@ -196,9 +197,7 @@ public class IconPicker : Panel
 
     public static Image BytesToImage(byte[] data)
     {
-        // Bitmap copies the data here, so disposing the stream afterwards does not affect the
-        // returned image.
-        using var ms = new MemoryStream(data);
-        return new Bitmap(ms);
+        // Bitmap keeps reading from its stream, so the stream is left open for the image's lifetime.
+        return new Bitmap(new MemoryStream(data));
     }
 }
